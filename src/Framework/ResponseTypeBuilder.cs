@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Threading;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Json;
+
+namespace OAuth2Authorizer.Framework
+{
+    /// <summary>
+    /// Emits a string-only data-contract type whose members map reply fields, plus a converter to
+    /// AccessTokenResponse.
+    /// </summary>
+    internal class ResponseTypeBuilder
+    {
+        private List<PropertyBuilder> _properties = new List<PropertyBuilder>();
+        private TypeBuilder _builder;
+        internal Type ResponseType { get { return _builder.CreateType(); } }
+
+        internal void BuildType(string typeName)
+        {
+            AssemblyName name = new AssemblyName("dynamo");
+            // Each call defines a new run-only dynamic assembly, which the domain never unloads.
+            AssemblyBuilder assemblyBuilder = Thread.GetDomain().DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
+            ModuleBuilder module = assemblyBuilder.DefineDynamicModule(assemblyBuilder.GetName().Name, false);
+            // The type must be public so reflection and the data contract serializers can reach
+            // it.
+            _builder = module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.AutoClass | TypeAttributes.BeforeFieldInit, typeof(object), null);
+            var cnst = typeof(DataContractAttribute).GetConstructor(Type.EmptyTypes);
+            var cab = new CustomAttributeBuilder(cnst, new object[] { });
+            _builder.SetCustomAttribute(cab);
+        }
+
+        internal void BuildProperty(string propertyName, string dataMemberName)
+        {
+            // A backing field per property; the getter and setter below are the plain load and
+            // store of it.
+            var field = _builder.DefineField("_" + propertyName, typeof(string), FieldAttributes.Private);
+            var property = _builder.DefineProperty(propertyName, PropertyAttributes.HasDefault, typeof(string), null);
+            var getterSetterAttributes = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+            var getMethodBuilder = _builder.DefineMethod("get_" + propertyName, getterSetterAttributes, typeof(string), Type.EmptyTypes);
+            var gilGenerator = getMethodBuilder.GetILGenerator();
+            gilGenerator.Emit(OpCodes.Ldarg_0);
+            gilGenerator.Emit(OpCodes.Ldfld, field);
+            gilGenerator.Emit(OpCodes.Ret);
+
+            var setMethodBuilder = _builder.DefineMethod("set_" + propertyName, getterSetterAttributes, null, new Type[] {typeof(string)});
+            gilGenerator = setMethodBuilder.GetILGenerator();
+            gilGenerator.Emit(OpCodes.Ldarg_0);
+            gilGenerator.Emit(OpCodes.Ldarg_1);
+            gilGenerator.Emit(OpCodes.Stfld, field);
+            gilGenerator.Emit(OpCodes.Ret);
+            
+            property.SetGetMethod(getMethodBuilder);
+            property.SetSetMethod(setMethodBuilder);
+
+            var ctorInfo = typeof(DataMemberAttribute).GetConstructor(Type.EmptyTypes);
+            var nameProp = typeof (DataMemberAttribute).GetProperty("Name");
+            // Sets DataMember Name so the JSON or form key can differ from the property name.
+            var customAttrib = new CustomAttributeBuilder(ctorInfo, new object[] {}, new PropertyInfo[] {nameProp}, new object[] { dataMemberName });
+            property.SetCustomAttribute(customAttrib);
+
+            _properties.Add(property);
+        }
+
+        /// <summary>
+        /// Needs at least two properties: index 0 is the access token and index 1 the token type.
+        /// </summary>
+        internal void BuildConverterMethod()
+        {
+            var converter = _builder.DefineMethod("AsAccessTokenResponse", MethodAttributes.Public, typeof(AccessTokenResponse), new Type[] { });
+            var gilGenerator = converter.GetILGenerator();
+            gilGenerator.DeclareLocal(typeof(AccessTokenResponse));
+
+            gilGenerator.Emit(OpCodes.Ldarg_0);
+            gilGenerator.Emit(OpCodes.Call, _properties[0].GetGetMethod());
+            gilGenerator.Emit(OpCodes.Ldarg_0);
+            gilGenerator.Emit(OpCodes.Call, _properties[1].GetGetMethod());
+            var ctorInfo = typeof(AccessTokenResponse).GetConstructor(new Type[] { typeof(string), typeof(string) });
+            gilGenerator.Emit(OpCodes.Newobj, ctorInfo);
+            // Stored in local 0 so each later extra can load it again.
+            gilGenerator.Emit(OpCodes.Stloc_0);
+
+            if(_properties.Count > 2)
+            {
+                for (int i = 2; i < _properties.Count; i++)
+                {
+                    gilGenerator.Emit(OpCodes.Ldloc_0);
+                    var mi = typeof (AccessTokenResponse).GetMethod("get_ResponseTokens");
+                    gilGenerator.Emit(OpCodes.Callvirt, mi);
+                    // The extra is keyed by property name, which equals the reply key as
+                    // BuildResponseType passes the same string for both.
+                    gilGenerator.Emit(OpCodes.Ldstr, _properties[i].Name);
+                    gilGenerator.Emit(OpCodes.Ldarg_0);
+                    gilGenerator.Emit(OpCodes.Call, _properties[i].GetGetMethod());
+                    var add = typeof (System.Collections.Specialized.NameValueCollection).GetMethod("Add", new Type[] {typeof (string), typeof(string)});
+                    gilGenerator.Emit(OpCodes.Callvirt, add);
+                }
+            }
+            // Returns the built response left in local 0.
+            gilGenerator.Emit(OpCodes.Ldloc_0);
+            gilGenerator.Emit(OpCodes.Ret);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace OAuth2Authorizer.Serialization
+{
+    internal class NameValueCollectionSerializer : ISerializer<NameValueCollection>
+    {
+        private static readonly int bufferSize = 4096;
+
+        /// <summary>
+        /// Reads the whole stream in 4096-byte chunks before decoding, since the length is not
+        /// known in advance.
+        /// </summary>
+        public NameValueCollection ReadObject(Stream stream)
+        {
+            var bytes = new MemoryStream();
+            var buffer = new byte[bufferSize];
+            int read = 0;
+            while((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                bytes.Write(buffer, 0, read);
+            byte[] responseBytes = bytes.ToArray();
+            string response = Encoding.UTF8.GetString(responseBytes);
+            return GetCollection(response);
+        }
+
+        public void WriteObject(Stream stream, NameValueCollection obj)
+        {
+            var writeThis = GetFormEncodedString(obj);
+            var bytes = Encoding.UTF8.GetBytes(writeThis);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        internal NameValueCollection GetCollection(string formEncodedString)
+        {
+            var collection = new NameValueCollection();
+            // Empty segments from "&&" or a trailing "&" are dropped.
+            foreach (var pair in formEncodedString.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                // Values are not URL decoded; "a=b=c" keeps only "b", and "a=" gives "a" with an
+                // empty value.
+                var pieces = pair.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                // Repeated keys are kept, and the indexer joins them with commas.
+                collection.Add(pieces[0], pieces.Length > 1 ? pieces[1] : string.Empty);
+            }
+            return collection;
+        }
+
+        internal string GetFormEncodedString(NameValueCollection parameters)
+        {
+            var concatenatedParams = string.Empty;
+            if (parameters != null && parameters.Count > 0)
+            {
+                // Keys and values are written without URL encoding; repeated keys come out as one
+                // comma-joined value.
+                parameters.AllKeys.ToList().ForEach(key => { concatenatedParams += string.Format("{0}={1}&", key, parameters[key]); });
+                concatenatedParams = concatenatedParams.Substring(0, concatenatedParams.Length - 1);
+            }
+            return concatenatedParams;
+        }
+    }
+}
