@@ -22,8 +22,8 @@ namespace OAuth2Authorizer.Framework
         {
             AssemblyName name = new AssemblyName("dynamo");
             // Each call defines a new run-only dynamic assembly, which the domain never unloads.
-            AssemblyBuilder assemblyBuilder = Thread.GetDomain().DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
-            ModuleBuilder module = assemblyBuilder.DefineDynamicModule(assemblyBuilder.GetName().Name, false);
+            AssemblyBuilder assemblyBuilder = AssemblyBuilder.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
+            ModuleBuilder module = assemblyBuilder.DefineDynamicModule(assemblyBuilder.GetName().Name);
             // The type must be public so reflection and the data contract serializers can reach
             // it.
             _builder = module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.AutoClass | TypeAttributes.BeforeFieldInit, typeof(object), null);
