@@ -55,7 +55,7 @@ namespace OAuth2Authorizer.Stubs
             var form = HttpUtility.ParseQueryString(body);
             var code = form["code"];
             var clientId = form["client_id"];
-            if (request.HttpMethod != "POST" || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(clientId) || string.IsNullOrEmpty(form["client_secret"]))
+            if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty(clientId) || string.IsNullOrEmpty(form["client_secret"]))
             {
                 response.StatusCode = 400;
                 return;
