@@ -75,7 +75,7 @@ namespace OAuth2Authorizer.Stubs
                     reply = new Dictionary<string, object> { { "access_token", token }, { "token_type", "bearer" }, { "scope", "repo,user" } };
                     break;
                 case "/oauth/access_token":
-                    reply = string.Format("access_token={0}&expires=86400", token);
+                    reply = string.Format("access_token={0}&expires=86400", HttpUtility.UrlEncode(Convert.ToBase64String(Convert.FromHexString(token))));
                     break;
                 case "/oauth2/token":
                     var blogId = Hash("blog", clientId).Substring(0, 6);

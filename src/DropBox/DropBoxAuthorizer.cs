@@ -10,8 +10,8 @@ namespace OAuth2Authorizer.DropBox
         // For user request
         private static readonly string AuthorizeUrl = "https://www.dropbox.com/1/oauth2/authorize";
         /// <summary>
-        /// Unlike WordPress, the state value goes into the address so it comes back with the
-        /// redirect; it is inserted unescaped, like the other values.
+        /// The state value goes into the address so it comes back with the redirect; it is
+        /// inserted unescaped, like the other values.
         /// </summary>
         private static readonly string AuthorizeUrlTemplate = "{0}?response_type={1}&client_id={2}&redirect_uri={3}&state={4}";
         private static readonly string TokenUrl = "https://api.dropbox.com/1/oauth2/token";

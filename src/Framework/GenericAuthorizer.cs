@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.Serialization.Json;
+using System.Web;
 using OAuth2Authorizer.Serialization;
 
 namespace OAuth2Authorizer.Framework
@@ -41,9 +42,8 @@ namespace OAuth2Authorizer.Framework
         protected override NameValueCollection GetTokenRequestParameters(string appKey, string appSecret, string redirectUrl, string code)
         {
             var serializer = new NameValueCollectionSerializer();
-            // Values are inserted unencoded, so an "&" or "=" inside a value splits the pair when
-            // parsed back.
-            var formTemplate = string.Format(TokenRequestTemplate, appKey, appSecret, redirectUrl, code);
+            // Values are URL encoded, so an "&" or "=" inside a value survives being parsed back.
+            var formTemplate = string.Format(TokenRequestTemplate, HttpUtility.UrlEncode(appKey), HttpUtility.UrlEncode(appSecret), HttpUtility.UrlEncode(redirectUrl), HttpUtility.UrlEncode(code));
             return serializer.GetCollection(formTemplate);
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Web;
 
 namespace OAuth2Authorizer.Serialization
 {
@@ -39,11 +40,11 @@ namespace OAuth2Authorizer.Serialization
             // Empty segments from "&&" or a trailing "&" are dropped.
             foreach (var pair in formEncodedString.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                // Values are not URL decoded; "a=b=c" keeps only "b", and "a=" gives "a" with an
-                // empty value.
-                var pieces = pair.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                // Split at the first "=" only, so "a=b=c" keeps "b=c", and "a" gives "a" with an
+                // empty value; keys and values are URL decoded.
+                var pieces = pair.Split(new char[] { '=' }, 2);
                 // Repeated keys are kept, and the indexer joins them with commas.
-                collection.Add(pieces[0], pieces.Length > 1 ? pieces[1] : string.Empty);
+                collection.Add(HttpUtility.UrlDecode(pieces[0]), pieces.Length > 1 ? HttpUtility.UrlDecode(pieces[1]) : string.Empty);
             }
             return collection;
         }

@@ -13,10 +13,9 @@ namespace OAuth2Authorizer.WordPress
 
         static readonly string AuthorizeUrl = "https://public-api.wordpress.com/oauth2/authorize";
         /// <summary>
-        /// The state argument is never placed in this template, so the WordPress sign-in address
-        /// carries no state value back to the redirect.
+        /// The state value goes into the address so it comes back with the redirect.
         /// </summary>
-        static readonly string AuthorizeUrlTemplate = "{0}?response_type={1}&client_id={2}&redirect_uri={3}";
+        static readonly string AuthorizeUrlTemplate = "{0}?response_type={1}&client_id={2}&redirect_uri={3}&state={4}";
         static readonly string AuthType = "code";
 
         // For token request
@@ -32,7 +31,7 @@ namespace OAuth2Authorizer.WordPress
         protected override string GetAuthorizeUrlInternal(string appKey, string redirectUrl, string state)
         {
             // Build the authorization URL for WordPress
-            return String.Format(AuthorizeUrlTemplate, AuthorizeUrl, AuthType, appKey, redirectUrl);
+            return String.Format(AuthorizeUrlTemplate, AuthorizeUrl, AuthType, appKey, redirectUrl, state);
         }
 
         protected override NameValueCollection GetTokenRequestParameters(string appKey, string appSecret, string redirectUrl, string code)

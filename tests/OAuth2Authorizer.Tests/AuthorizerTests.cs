@@ -45,7 +45,7 @@ namespace OAuth2Authorizer.Tests
         [InlineData(BuiltInAuthorizers.DropBox, "https://www.dropbox.com/1/oauth2/authorize?response_type=code&client_id=key&redirect_uri=http://cb&state=st")]
         [InlineData(BuiltInAuthorizers.GitHub, "https://github.com/login/oauth/authorize?client_id=key&redirect_uri=http://cb&state=st")]
         [InlineData(BuiltInAuthorizers.StackExchange, "https://stackexchange.com/oauth?client_id=key&redirect_uri=http://cb&state=st")]
-        [InlineData(BuiltInAuthorizers.WordPress, "https://public-api.wordpress.com/oauth2/authorize?response_type=code&client_id=key&redirect_uri=http://cb")]
+        [InlineData(BuiltInAuthorizers.WordPress, "https://public-api.wordpress.com/oauth2/authorize?response_type=code&client_id=key&redirect_uri=http://cb&state=st")]
         public void BuiltInSignInAddress(BuiltInAuthorizers service, string expected)
         {
             Assert.Equal(expected, AuthorizerBuilder.Create(service).GetAuthorizeUrl("key", Redirect, "st"));
@@ -85,7 +85,7 @@ namespace OAuth2Authorizer.Tests
         public void StackExchangeSwapReadsPlainTextAsForm()
         {
             var token = Swap(AuthorizerBuilder.Create(BuiltInAuthorizers.StackExchange));
-            Assert.Equal(64, token.AccessToken.Length);
+            Assert.Equal(32, Convert.FromBase64String(token.AccessToken).Length);
             Assert.Equal(string.Empty, token.TokenType);
             Assert.Equal("86400", token.ResponseTokens["expires"]);
         }
@@ -123,13 +123,15 @@ namespace OAuth2Authorizer.Tests
             Assert.Equal("read", token.TokenType);
             Assert.Equal("3600", token.ResponseTokens["expires_in"]);
             Assert.Equal(64, token.ResponseTokens["refresh_token"].Length);
+            var standard = AuthorizerBuilder.CreateDefault("https://auth.example/authorize", _standInUrl + "token");
+            Assert.Equal(Swap(standard, "a+b/c==").AccessToken, Swap(builder.Authorizer, "a+b/c==").AccessToken);
 
             var plain = new AuthorizerBuilder();
             plain.BuildAuthorizeUrlTemplate("https://auth.example/go");
             plain.BuildTokenRequest(_standInUrl + "oauth/access_token");
             plain.BuildResponseType("access_token", "token_type", "expires");
             token = Swap(plain.Authorizer);
-            Assert.Equal(64, token.AccessToken.Length);
+            Assert.Equal(32, Convert.FromBase64String(token.AccessToken).Length);
             Assert.Null(token.TokenType);
             Assert.Equal("86400", token.ResponseTokens["expires"]);
         }
