@@ -58,10 +58,10 @@ namespace OAuth2Authorizer.DropBox
             var serializer = SerializerFactory.CreateSerializer<DropBoxAccessToken>(contentType);
 
             //Read the response and create an object of the relevant type
-            var accesstoken = serializer.ReadObject(stream);
+            var accessToken = serializer.ReadObject(stream);
 
             //Return the response 
-            return accesstoken.AsAccessTokenResponse();
+            return accessToken.AsAccessTokenResponse();
         }
     }
 }

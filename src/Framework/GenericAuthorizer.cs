@@ -55,8 +55,8 @@ namespace OAuth2Authorizer.Framework
             MethodInfo generic = factory.MakeGenericMethod(ResponseType);
             dynamic serializer = generic.Invoke(null, new object[] { contentType });
             // dynamic lets the emitted AsAccessTokenResponse be bound by name at run time.
-            var responseTokenType = serializer.ReadObject(stream);
-            var returnVal = responseTokenType.AsAccessTokenResponse();
+            var accessToken = serializer.ReadObject(stream);
+            var returnVal = accessToken.AsAccessTokenResponse();
             return returnVal;
         }
     }

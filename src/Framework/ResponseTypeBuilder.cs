@@ -27,9 +27,9 @@ namespace OAuth2Authorizer.Framework
             // The type must be public so reflection and the data contract serializers can reach
             // it.
             _builder = module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.AutoClass | TypeAttributes.BeforeFieldInit, typeof(object), null);
-            var cnst = typeof(DataContractAttribute).GetConstructor(Type.EmptyTypes);
-            var cab = new CustomAttributeBuilder(cnst, new object[] { });
-            _builder.SetCustomAttribute(cab);
+            var ctorInfo = typeof(DataContractAttribute).GetConstructor(Type.EmptyTypes);
+            var customAttrib = new CustomAttributeBuilder(ctorInfo, new object[] { });
+            _builder.SetCustomAttribute(customAttrib);
         }
 
         internal void BuildProperty(string propertyName, string dataMemberName)
@@ -40,17 +40,17 @@ namespace OAuth2Authorizer.Framework
             var property = _builder.DefineProperty(propertyName, PropertyAttributes.HasDefault, typeof(string), null);
             var getterSetterAttributes = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
             var getMethodBuilder = _builder.DefineMethod("get_" + propertyName, getterSetterAttributes, typeof(string), Type.EmptyTypes);
-            var gilGenerator = getMethodBuilder.GetILGenerator();
-            gilGenerator.Emit(OpCodes.Ldarg_0);
-            gilGenerator.Emit(OpCodes.Ldfld, field);
-            gilGenerator.Emit(OpCodes.Ret);
+            var ilGenerator = getMethodBuilder.GetILGenerator();
+            ilGenerator.Emit(OpCodes.Ldarg_0);
+            ilGenerator.Emit(OpCodes.Ldfld, field);
+            ilGenerator.Emit(OpCodes.Ret);
 
             var setMethodBuilder = _builder.DefineMethod("set_" + propertyName, getterSetterAttributes, null, new Type[] {typeof(string)});
-            gilGenerator = setMethodBuilder.GetILGenerator();
-            gilGenerator.Emit(OpCodes.Ldarg_0);
-            gilGenerator.Emit(OpCodes.Ldarg_1);
-            gilGenerator.Emit(OpCodes.Stfld, field);
-            gilGenerator.Emit(OpCodes.Ret);
+            ilGenerator = setMethodBuilder.GetILGenerator();
+            ilGenerator.Emit(OpCodes.Ldarg_0);
+            ilGenerator.Emit(OpCodes.Ldarg_1);
+            ilGenerator.Emit(OpCodes.Stfld, field);
+            ilGenerator.Emit(OpCodes.Ret);
             
             property.SetGetMethod(getMethodBuilder);
             property.SetSetMethod(setMethodBuilder);
@@ -70,37 +70,37 @@ namespace OAuth2Authorizer.Framework
         internal void BuildConverterMethod()
         {
             var converter = _builder.DefineMethod("AsAccessTokenResponse", MethodAttributes.Public, typeof(AccessTokenResponse), new Type[] { });
-            var gilGenerator = converter.GetILGenerator();
-            gilGenerator.DeclareLocal(typeof(AccessTokenResponse));
+            var ilGenerator = converter.GetILGenerator();
+            ilGenerator.DeclareLocal(typeof(AccessTokenResponse));
 
-            gilGenerator.Emit(OpCodes.Ldarg_0);
-            gilGenerator.Emit(OpCodes.Call, _properties[0].GetGetMethod());
-            gilGenerator.Emit(OpCodes.Ldarg_0);
-            gilGenerator.Emit(OpCodes.Call, _properties[1].GetGetMethod());
+            ilGenerator.Emit(OpCodes.Ldarg_0);
+            ilGenerator.Emit(OpCodes.Call, _properties[0].GetGetMethod());
+            ilGenerator.Emit(OpCodes.Ldarg_0);
+            ilGenerator.Emit(OpCodes.Call, _properties[1].GetGetMethod());
             var ctorInfo = typeof(AccessTokenResponse).GetConstructor(new Type[] { typeof(string), typeof(string) });
-            gilGenerator.Emit(OpCodes.Newobj, ctorInfo);
+            ilGenerator.Emit(OpCodes.Newobj, ctorInfo);
             // Stored in local 0 so each later extra can load it again.
-            gilGenerator.Emit(OpCodes.Stloc_0);
+            ilGenerator.Emit(OpCodes.Stloc_0);
 
             if(_properties.Count > 2)
             {
                 for (int i = 2; i < _properties.Count; i++)
                 {
-                    gilGenerator.Emit(OpCodes.Ldloc_0);
+                    ilGenerator.Emit(OpCodes.Ldloc_0);
                     var mi = typeof (AccessTokenResponse).GetMethod("get_ResponseTokens");
-                    gilGenerator.Emit(OpCodes.Callvirt, mi);
+                    ilGenerator.Emit(OpCodes.Callvirt, mi);
                     // The extra is keyed by property name, which equals the reply key as
                     // BuildResponseType passes the same string for both.
-                    gilGenerator.Emit(OpCodes.Ldstr, _properties[i].Name);
-                    gilGenerator.Emit(OpCodes.Ldarg_0);
-                    gilGenerator.Emit(OpCodes.Call, _properties[i].GetGetMethod());
+                    ilGenerator.Emit(OpCodes.Ldstr, _properties[i].Name);
+                    ilGenerator.Emit(OpCodes.Ldarg_0);
+                    ilGenerator.Emit(OpCodes.Call, _properties[i].GetGetMethod());
                     var add = typeof (System.Collections.Specialized.NameValueCollection).GetMethod("Add", new Type[] {typeof (string), typeof(string)});
-                    gilGenerator.Emit(OpCodes.Callvirt, add);
+                    ilGenerator.Emit(OpCodes.Callvirt, add);
                 }
             }
             // Returns the built response left in local 0.
-            gilGenerator.Emit(OpCodes.Ldloc_0);
-            gilGenerator.Emit(OpCodes.Ret);
+            ilGenerator.Emit(OpCodes.Ldloc_0);
+            ilGenerator.Emit(OpCodes.Ret);
         }
     }
 }

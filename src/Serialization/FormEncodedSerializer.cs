@@ -26,11 +26,11 @@ namespace OAuth2Authorizer.Serialization
                 var properties = new Dictionary<string, PropertyInfo>();
                 foreach (var prop in obj.GetType().GetProperties())
                 {
-                    // Every public property must carry DataMember, or ignore is null and the next
+                    // Every public property must carry DataMember, or dataMember is null and the next
                     // line throws; a repeated name also throws.
-                    var ignore = (DataMemberAttribute)prop.GetCustomAttributes(
+                    var dataMember = (DataMemberAttribute)prop.GetCustomAttributes(
                                         typeof(DataMemberAttribute), false).SingleOrDefault();
-                    properties.Add(ignore.Name, prop);
+                    properties.Add(dataMember.Name, prop);
                 }
                 foreach (var key in nvc.AllKeys)
                 {
