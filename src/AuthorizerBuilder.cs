@@ -17,8 +17,7 @@ namespace OAuth2Authorizer
             // Type.GetType without an assembly name searches only the calling assembly and
             // mscorlib, and returns null when nothing matches, so CreateInstance then throws.
             var type = Type.GetType(typeName);
-            var authorizer = (IAuthorizer)Activator.CreateInstance(type);
-            return authorizer;
+            return (IAuthorizer)Activator.CreateInstance(type);
         }
 
         public static IAuthorizer CreateDefault(string authorizeUrl, string tokenUrl)

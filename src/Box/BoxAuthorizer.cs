@@ -47,8 +47,7 @@ namespace OAuth2Authorizer.Box
             var serializer = SerializerFactory.CreateSerializer<BoxAccessToken>(contentType);
             var accessToken = serializer.ReadObject(stream);
             // Box extra fields map to ExpiresIn and RefreshToken rather than ResponseTokens.
-            var response = accessToken.AsAccessTokenResponse();
-            return response;
+            return accessToken.AsAccessTokenResponse();
         }
     }
 }

@@ -53,8 +53,6 @@ namespace OAuth2Authorizer.Framework
         /// </summary>
         private AccessTokenResponse GetAccessTokenInternal(string url, NameValueCollection parameters)
         {
-            AccessTokenResponse response = null;
-
             var request = (HttpWebRequest)WebRequest.Create(url);
             if (parameters != null && parameters.Count > 0)
             {
@@ -81,9 +79,8 @@ namespace OAuth2Authorizer.Framework
             // The response is disposed only after the stream has been fully read.
             using (var httpResponse = request.GetResponse())
             {
-                response = GetResponseObject(httpResponse.GetResponseStream(), httpResponse.ContentType);
+                return GetResponseObject(httpResponse.GetResponseStream(), httpResponse.ContentType);
             }
-            return response;
         }
         #endregion
 

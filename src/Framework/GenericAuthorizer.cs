@@ -56,8 +56,7 @@ namespace OAuth2Authorizer.Framework
             dynamic serializer = generic.Invoke(null, new object[] { contentType });
             // dynamic lets the emitted AsAccessTokenResponse be bound by name at run time.
             var accessToken = serializer.ReadObject(stream);
-            var returnVal = accessToken.AsAccessTokenResponse();
-            return returnVal;
+            return accessToken.AsAccessTokenResponse();
         }
     }
 }

@@ -69,7 +69,7 @@ namespace OAuth2Authorizer.Framework
         /// </summary>
         internal void BuildConverterMethod()
         {
-            var converter = _builder.DefineMethod("AsAccessTokenResponse", MethodAttributes.Public, typeof(AccessTokenResponse), new Type[] { });
+            var converter = _builder.DefineMethod("AsAccessTokenResponse", MethodAttributes.Public, typeof(AccessTokenResponse), Type.EmptyTypes);
             var ilGenerator = converter.GetILGenerator();
             ilGenerator.DeclareLocal(typeof(AccessTokenResponse));
 

@@ -46,8 +46,7 @@ namespace OAuth2Authorizer.GitHub
             // Form-encoded replies are read through the DataMember names of GitHubAccessToken.
             var serializer = SerializerFactory.CreateSerializer<GitHubAccessToken>(contentType);
             var accessToken = serializer.ReadObject(stream);
-            var response = accessToken.AsAccessTokenResponse();
-            return response;
+            return accessToken.AsAccessTokenResponse();
         }
     }
 }

@@ -22,9 +22,7 @@ namespace OAuth2Authorizer.Serialization
             int read = 0;
             while((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                 bytes.Write(buffer, 0, read);
-            byte[] responseBytes = bytes.ToArray();
-            string response = Encoding.UTF8.GetString(responseBytes);
-            return GetCollection(response);
+            return GetCollection(Encoding.UTF8.GetString(bytes.ToArray()));
         }
 
         public void WriteObject(Stream stream, NameValueCollection obj)

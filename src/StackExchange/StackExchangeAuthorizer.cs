@@ -42,8 +42,7 @@ namespace OAuth2Authorizer.StackExchange
             // The reply's content type picks JSON or form reading for StackExchangeAccessToken.
             var serializer = SerializerFactory.CreateSerializer<StackExchangeAccessToken>(contentType);
             var accessToken = serializer.ReadObject(stream);
-            var response = accessToken.AsAccessTokenResponse();
-            return response;
+            return accessToken.AsAccessTokenResponse();
         }
     }
 }
