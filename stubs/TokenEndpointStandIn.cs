@@ -49,6 +49,8 @@ namespace OAuth2Authorizer.Stubs
 
         private static void Answer(HttpListenerRequest request, HttpListenerResponse response)
         {
+            // Each connection closes after its reply, so no client sends on one the listener drops.
+            response.KeepAlive = false;
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                 body = reader.ReadToEnd();
